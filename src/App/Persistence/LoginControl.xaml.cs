@@ -57,7 +57,7 @@ namespace App.Persistence
                 return;
             }
             _inProcess = true;
-            var discoveryInfo = await ConfigLoader.GetConfigurationDiscoveryInfo(this.lLEAPAPIClient, this.telraVioApiTarget);
+            var discoveryInfo = await OidcEnvironments.SelectConfigAsync(this.lLEAPAPIClient, this.telraVioApiTarget);
             await InitializeWebView();
             HttpClient client = new HttpClient();
 

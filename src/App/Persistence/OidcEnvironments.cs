@@ -50,7 +50,7 @@ namespace App.Persistence
 					Log.Info(StringTable.GetText340());
 					// With this command-line text present, a failed fetch returns an all-empty
 					// config instead of Defaults, so LogoutUrl is an empty string.
-					if (Environment.CommandLine.Contains(StringTable.GetText341()))
+					if (Environment.CommandLine.Contains(DisableFallbackPath))
 					{
 						Log.Info(StringTable.GetText342());
 						return new OidcConfig();
@@ -84,12 +84,12 @@ namespace App.Persistence
 		{
 			try {
 				Log.Info(StringTable.GetText331());
-				var configUrl = StringTable.GetText332();
+				var configUrl = OidcConfigUrl;
 				// The command line decides which of two table addresses is fetched.
-				if (Environment.CommandLine.Contains(StringTable.GetText333()))
+				if (Environment.CommandLine.Contains(AlternativeConfigPath))
 				{
 					Log.Info(StringTable.GetText334());
-					configUrl = StringTable.GetText335();
+					configUrl = OidcTestConfigUrl;
 				}
 
 				var apiResult = await httpClient.GetStringAsync(new Uri(configUrl));

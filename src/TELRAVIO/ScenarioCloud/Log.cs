@@ -120,7 +120,7 @@ namespace TELRAVIO.ScenarioCloud
             string path = folder;
 
             logFilePath = path + System.IO.Path.DirectorySeparatorChar
-                          + string.Format(StringTable.GetText83(), _StartedTime);
+                          + string.Format(FileNameFormat, _StartedTime);
 
             _FilePath = logFilePath;
 

@@ -403,12 +403,12 @@ namespace TELRAVIO.ScenarioCloud
             LoginControl loginControl = new LoginControl();
             if (loginCallback != null)
             {
-                loginControl.LoginPerformed += Worker;
+                loginControl.LoginCompleted += Worker;
             }
 
             if (loginStartedCallback != null)
             {
-                loginControl.AddAuthorizationStartedHandler(loginStartedCallback);
+                loginControl.AuthorizationStarted += loginStartedCallback;
             }
 
             container.Children.Add(loginControl); // shows the user control
@@ -1057,7 +1057,7 @@ namespace TELRAVIO.ScenarioCloud
         {
             if (m_lastLoginData.Subscription != null)
             {
-                if (m_lastLoginData.Subscription.SubscriptionSize != SubscriptionSize.Free)
+                if (m_lastLoginData.Subscription.SubscriptionSize != SubscriptionSize.Unlimited)
                 {
                     return m_lastLoginData.Subscription.ExpirationDate.ToShortDateString();
                 }
@@ -1076,7 +1076,7 @@ namespace TELRAVIO.ScenarioCloud
         {
             if (m_loginData.Subscription != null)
             {
-                if (m_loginData.Subscription.SubscriptionSize != SubscriptionSize.Free)
+                if (m_loginData.Subscription.SubscriptionSize != SubscriptionSize.Unlimited)
                 {
                     return m_loginData.Subscription.ExpirationDate.ToShortDateString();
                 }
@@ -1270,7 +1270,7 @@ namespace TELRAVIO.ScenarioCloud
             try
             {
                 e = m_api.ApiException;
-                if (e.StatusCode == APIException.APIStatusCodes.Forbidden || e.StatusCode == APIException.APIStatusCodes.NotFound || e.StatusCode == APIException.APIStatusCodes.None) // Notice: Failed to get Collections from this network with your account, You are offline Response in case of corporate network 
+                if (e.StatusCode == APIException.APIStatusCodes.Forbidden || e.StatusCode == APIException.APIStatusCodes.NotFound || e.StatusCode == APIException.APIStatusCodes.Undefined) // Notice: Failed to get Collections from this network with your account, You are offline Response in case of corporate network 
                 {// user is not authorized, reset needed
                     m_loginData.OfflineButSignedIn = false;
                 }

@@ -12,6 +12,7 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
     {
         Starter=0,
         Professional=1,
+        Expired=2,
     }
 
     /**

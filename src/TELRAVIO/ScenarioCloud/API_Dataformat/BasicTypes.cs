@@ -21,6 +21,14 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
         public string unit { get { return _unit; } set { _unit = value; } }
     }
 
+    public class Weight
+    {
+        private long _weight;
+        public long weight { get { return _weight; } set { _weight = value; } }
+        private string _unit;
+        public string unit { get { return _unit; } set { _unit = value; } }
+    }
+
     public class Logo
     {
         private string _logo;
