@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Specialized;
-using System.Configuration;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -52,22 +50,12 @@ public static class TestState
     }
 
     /// <summary>
-    /// Runs the action with an app setting changed, as a host's App.config would set it
+    /// An API whose base path is another than App.config's, as a host's setting would give it
     /// </summary>
-    public static void WithAppSetting(string key, string value, Action action)
+    public static API ApiAt(string basePath)
     {
-        NameValueCollection settings = ConfigurationManager.AppSettings;
-        PropertyInfo readOnly = typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
-        string old = settings.Get(key);
-        readOnly.SetValue(settings, false);
-        settings.Set(key, value);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            settings.Set(key, old);
-        }
+        var api = new API();
+        typeof(API).GetField("basePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(api, basePath);
+        return api;
     }
 }
