@@ -14,7 +14,7 @@ public class ContentTests
     private static readonly byte[] SimFile = Encoding.UTF8.GetBytes("patient scenario data");
     private static readonly byte[] PdfFile = Encoding.UTF8.GetBytes("%PDF handout");
 
-    private static string MD5Of(byte[] data)
+    internal static string MD5Of(byte[] data)
     {
         using (MD5 md5 = MD5.Create())
         {

@@ -1019,7 +1019,7 @@ namespace TELRAVIO.ScenarioCloud
             long fileSize = new FileInfo(sCurrentFile).Length;
             foreach (var scenarioFile in scenario.scenarioFiles)
             {
-                if (scenarioFile.title == sCurrentFile)
+                if (scenarioFile.title == Path.GetFileName(sCurrentFile))
                 {
                     if ((scenarioFile.filesize != 0) && (scenarioFile.filesize != fileSize))
                     {
