@@ -59,7 +59,7 @@ public class ContentTests
     }
 
     [Fact]
-    public async Task SyncReportsWrongChecksumsFailedDownloadsAndMissingCollections()
+    public async Task SyncReportsWrongChecksumsFailedDownloadsLackOfSpaceAndMissingCollections()
     {
         ScenarioCloudManager manager = TestState.SignIn("ada");
         ServeCollections(pdfChecksum: "00000000000000000000000000000000");
@@ -72,6 +72,10 @@ public class ContentTests
         Responder.Answer("files/handout.pdf", "gone", 404);
         result = await manager._ContentManager.Sync(null, manager.API, "ada");
         Assert.Equal(SyncErrorID.Failed_to_sync_collection, result.Errors.Single().ID);
+
+        Responder.Answer("text7text275", "{\"collections\":[{\"_id\":\"c1\",\"scenarios\":[{\"_id\":\"s3\",\"scenarioFiles\":[{\"title\":\"huge.sim\",\"file\":\"" + Responder.BaseUrl + "files/huge.sim\",\"bytes\":1000000000000000000}]}]}]}");
+        result = await manager._ContentManager.Sync(null, manager.API, "ada");
+        Assert.Equal(SyncErrorID.Not_Enough_Space, result.Errors.Single().ID);
 
         Responder.Answer("text7text275", "{}");
         result = await manager._ContentManager.Sync(null, manager.API, "ada");
