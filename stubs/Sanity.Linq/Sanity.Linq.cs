@@ -17,11 +17,8 @@ namespace Sanity.Linq.BlockContent
 {
     public class SanityHtmlBuilder
     {
-        private readonly SanityOptions _options;
-
         public SanityHtmlBuilder(SanityOptions options)
         {
-            _options = options;
         }
 
         public Task<string> BuildAsync(object content)
