@@ -17,6 +17,7 @@ namespace TELRAVIO.ScenarioCloud.UserInterface
         public SubscriptionEndedWindow()
         {
             InitializeComponent();
+            scenarioCloudLink.NavigateUri = new Uri(PublicConstants.DEFAULT_SIMUSPHERE_URL.TrimEnd('/') + PublicConstants.DEFAULT_SCENARIO_CLOUD_EDIT_PATH);
             _viewModel = new SubscriptionEndedViewModel(End);
             DataContext = _viewModel;
         }
