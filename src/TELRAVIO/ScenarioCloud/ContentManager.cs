@@ -241,9 +241,10 @@ namespace TELRAVIO.ScenarioCloud
         {
             foreach (ScenarioSimplified scenario in collection.scenarios ?? new List<ScenarioSimplified>())
             {
-                if (Directory.Exists(GetScenarioFolder(scenario)))
+                string folder = GetScenarioFolder(scenario);
+                if (Directory.Exists(folder))
                 {
-                    Directory.Delete(GetScenarioFolder(scenario), true);
+                    Directory.Delete(folder, true);
                 }
             }
         }
