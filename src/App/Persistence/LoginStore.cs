@@ -115,7 +115,7 @@ namespace App.Persistence
             {
                 Directory.CreateDirectory(System.IO.Path.GetDirectoryName(GetFilePath()));
             }
-            else if (!Directory.Exists(usersFolder))
+            if (!Directory.Exists(usersFolder))
             {
                 Directory.CreateDirectory(usersFolder);
             }

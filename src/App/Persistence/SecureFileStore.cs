@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using TELRAVIO.ScenarioCloud;
@@ -42,7 +43,7 @@ namespace App.Persistence
                 var stream = new MemoryStream();
                 var b = Encoding.UTF8.GetBytes(text);
                 var length = b.Length;
-                while (b[length - 1] == 0) length--;
+                while (length > 0 && b[length - 1] == 0) length--;
 
                 var memoryStream = new MemoryStream(b, 0, length);
                 int encryptedLength = 0;
@@ -143,9 +144,10 @@ namespace App.Persistence
         /// </summary>
         /// <param name="path">The full absolute path, e.g. pathName + "\\" + fileName</param>
         /// <param name="text">The text that should be encrypted</param>
-        /// <returns>Always true</returns>
+        /// <returns>True if the file was written, false if the encryption or the write failed</returns>
         public static bool WriteEncrypted(string path, string text)
         {
+            bool written = false;
             EnsureMutex();
             _FileMutex.WaitOne();
 
@@ -155,7 +157,8 @@ namespace App.Persistence
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                 }
-                File.WriteAllText(path, Encrypt(text));
+                File.WriteAllText(path, Encrypt(text) ?? throw new CryptographicException());
+                written = true;
             }
             catch (Exception e)
             {
@@ -163,7 +166,7 @@ namespace App.Persistence
             }
             _FileMutex.ReleaseMutex();
 
-            return true;
+            return written;
         }
     }
 }
