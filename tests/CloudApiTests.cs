@@ -54,6 +54,7 @@ public class CloudApiTests
         API unreachable = TestState.ApiAt("http://127.0.0.1:1/");
         Assert.Null(await unreachable.GetCollectionsSimplified());
         Assert.Equal(APIException.APIStatusCodes.ConnectionFailure, unreachable.ApiException.StatusCode);
+        Assert.Null(await TestState.ApiAt("no-address/").GetScenarios());
 
         manager._LoginData.TokenExpiration = DateTime.Now.AddMinutes(-1);
         Responder.Authorization.TryRemove("text10", out _);

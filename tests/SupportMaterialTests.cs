@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using TELRAVIO.ScenarioCloud;
 using TELRAVIO.ScenarioCloud.API_Dataformat;
 using Xunit;
@@ -19,7 +20,9 @@ public class SupportMaterialTests
         var scenario = new ScenarioSimplified { _id = "s1" };
 
         Assert.Equal("<p>Hello <strong>world</strong></p><h2><em>A &amp; B</em></h2>", info.summary.ToHTML(scenario, "en"));
-        Assert.StartsWith("<div class=\"block\"><div id=\"blockheader\">Brief</div><p>Read me</p></div>", info.learnerBrief.ToHTML(scenario, "en"));
+        string attachment = ScenarioCloudManager.Get()._ContentManager.GetScenarioFile(scenario, "text194file-a1b2-pdf");
+        Assert.StartsWith("<div class=\"block\"><div id=\"blockheader\">Brief</div><p>Read me</p><a href=\"" + attachment + "\">file-a1b2-pdf</a></div>", info.learnerBrief.ToHTML(scenario, "en"));
+        Assert.Equal("1 &lt; 2", JsonConvert.DeserializeObject<LocaleBlock>("[{\"content\":[\"1 < 2\"]}]").ToHTML(scenario, "en"));
         Assert.Equal("Brustschmerz", info.name.getLanguageString("de"));
         Assert.Equal(82, info.patientOverview.weight.weight);
         Assert.Equal("kg", info.patientOverview.weight.unit);

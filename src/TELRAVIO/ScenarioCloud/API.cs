@@ -285,12 +285,12 @@ namespace TELRAVIO.ScenarioCloud
 					}
 				}
 
-				HttpClient _httpClient = new HttpClient();
+				using HttpClient _httpClient = new HttpClient();
 				ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
 				HttpRequestMessage _httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, url);
 				if (releaseStatusAPI)
 				{
-					var tempMessage= (await _httpClient.SendAsync(_httpRequestMessage));
+					using var tempMessage= (await _httpClient.SendAsync(_httpRequestMessage));
 					apiException.StatusCode = APIException.APIStatusCodes.OK;
 					return await tempMessage.Content.ReadAsStringAsync(); 
 				}
@@ -326,7 +326,10 @@ namespace TELRAVIO.ScenarioCloud
 						break;
 				}
 
-				return await _httpResponseMessage.Content.ReadAsStringAsync();
+				using (_httpResponseMessage)
+				{
+					return await _httpResponseMessage.Content.ReadAsStringAsync();
+				}
 			}
 			catch (HttpRequestException ex)
 			{
@@ -338,7 +341,7 @@ namespace TELRAVIO.ScenarioCloud
 			{
 				Log.Error(StringTable.GetText279() + url.ToString() + StringTable.GetText278() + ex.Message.ToString());
 				HandleWebException(ex);
-				return ex.ToString();
+				return null;
 			}
 		}
 		public async Task<string> GetHttpContentWithoutToken(string url, bool logout = false)
@@ -354,7 +357,7 @@ namespace TELRAVIO.ScenarioCloud
 					}
 				}
 
-				HttpClient _httpClient = new HttpClient();
+				using HttpClient _httpClient = new HttpClient();
 				ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
 				HttpRequestMessage _httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, url);
 
@@ -388,7 +391,10 @@ namespace TELRAVIO.ScenarioCloud
 					case HttpStatusCode.PaymentRequired:
 						break;
 				}
-				return await _httpResponseMessage.Content.ReadAsStringAsync();
+				using (_httpResponseMessage)
+				{
+					return await _httpResponseMessage.Content.ReadAsStringAsync();
+				}
 			}
 			catch (HttpRequestException ex)
 			{

@@ -16,27 +16,28 @@ namespace TELRAVIO.ScenarioCloud
                 switch (redistributableVersion)
                 {
                     case RedistributablePackageVersion.VC2015to2019x86:
-                        RegistryKey keyX86 = Registry.LocalMachine.OpenSubKey(StringTable.GetText62(), false);
-                        if (keyX86 == null)
-                        {
-                            return false;
-                        }
-                        else if (((string)keyX86.GetValue(StringTable.GetText63())).StartsWith(StringTable.GetText64()))
-                        {
-                            return true;
-                        }
+                        // the x86 and x64 runtimes register the same key path, each in its own registry view
+                        using (RegistryKey keyX86 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey(StringTable.GetText62(), false))
+                            if (keyX86 == null)
+                            {
+                                return false;
+                            }
+                            else if (((string)keyX86.GetValue(StringTable.GetText63())).StartsWith(StringTable.GetText64()))
+                            {
+                                return true;
+                            }
                         break;
 
                     case RedistributablePackageVersion.VC2015to2019x64:
-                        RegistryKey keyX64 = Registry.LocalMachine.OpenSubKey(StringTable.GetText62(), false);
-                        if (keyX64 == null)
-                        {
-                            return false;
-                        }
-                        else if (((string)keyX64.GetValue(StringTable.GetText63())).StartsWith(StringTable.GetText64()))
-                        {
-                            return true;
-                        }
+                        using (RegistryKey keyX64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(StringTable.GetText62(), false))
+                            if (keyX64 == null)
+                            {
+                                return false;
+                            }
+                            else if (((string)keyX64.GetValue(StringTable.GetText63())).StartsWith(StringTable.GetText64()))
+                            {
+                                return true;
+                            }
                         break;
 
                     case RedistributablePackageVersion.VC2017x86:
@@ -45,7 +46,7 @@ namespace TELRAVIO.ScenarioCloud
                         paths2017x86.Add(StringTable.GetText66());
                         foreach (string path in paths2017x86)
                         {
-                            RegistryKey x = Registry.ClassesRoot.OpenSubKey(path, false);
+                            using RegistryKey x = Registry.ClassesRoot.OpenSubKey(path, false);
                             if (x != null)
                             {
                                 var redistributableDisplayString = x.GetValue(StringTable.GetText63());
@@ -67,7 +68,7 @@ namespace TELRAVIO.ScenarioCloud
                         paths2017x64.Add(StringTable.GetText68());
                         foreach (string path in paths2017x64)
                         {
-                            RegistryKey x = Registry.ClassesRoot.OpenSubKey(path, false);
+                            using RegistryKey x = Registry.ClassesRoot.OpenSubKey(path, false);
                             if (x != null)
                             {
                                 var redistributableDisplayString = x.GetValue(StringTable.GetText63());
@@ -84,27 +85,27 @@ namespace TELRAVIO.ScenarioCloud
                         break;
 
                     case RedistributablePackageVersion.VC2015x86:
-                        RegistryKey key2015x86 = Registry.LocalMachine.OpenSubKey(StringTable.GetText69(), false);
-                        if (key2015x86 == null)
-                        {
-                            return false;
-                        }
-                        else if (((string)key2015x86.GetValue(StringTable.GetText63())).StartsWith(StringTable.GetText64()))
-                        {
-                            return true;
-                        }
+                        using (RegistryKey key2015x86 = Registry.LocalMachine.OpenSubKey(StringTable.GetText69(), false))
+                            if (key2015x86 == null)
+                            {
+                                return false;
+                            }
+                            else if (((string)key2015x86.GetValue(StringTable.GetText63())).StartsWith(StringTable.GetText64()))
+                            {
+                                return true;
+                            }
                         break;
 
                     case RedistributablePackageVersion.VC2015x64:
-                        RegistryKey key2015x64 = Registry.LocalMachine.OpenSubKey(StringTable.GetText70(), false);
-                        if (key2015x64 == null)
-                        {
-                            return false;
-                        }
-                        else if (((string)key2015x64.GetValue(StringTable.GetText63())).StartsWith(StringTable.GetText64()))
-                        {
-                            return true;
-                        }
+                        using (RegistryKey key2015x64 = Registry.LocalMachine.OpenSubKey(StringTable.GetText70(), false))
+                            if (key2015x64 == null)
+                            {
+                                return false;
+                            }
+                            else if (((string)key2015x64.GetValue(StringTable.GetText63())).StartsWith(StringTable.GetText64()))
+                            {
+                                return true;
+                            }
                         break;
                 }
 

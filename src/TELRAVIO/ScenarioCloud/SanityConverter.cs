@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Localization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -22,7 +23,7 @@ namespace TELRAVIO.ScenarioCloud
             }
             return json;
         }
-        private static async void ConvertPropValues(JToken root, List<string> tagtypes, string format, string locale)
+        private static void ConvertPropValues(JToken root, List<string> tagtypes, string format, string locale)
         {
             if (root.HasValues)
             {
@@ -51,7 +52,7 @@ namespace TELRAVIO.ScenarioCloud
                 {
                     var o = root as JObject;
                     var htmlBuilder = new SanityHtmlBuilder(new SanityOptions());
-                    string htmlContent = await htmlBuilder.BuildAsync(o);
+                    string htmlContent = Task.Run(() => htmlBuilder.BuildAsync(o)).GetAwaiter().GetResult();
                     root.Replace(new JValue(htmlContent));
                     return;
                 }

@@ -79,7 +79,7 @@ namespace TELRAVIO.ScenarioCloud
         public LoginData _LoginData { get => m_loginData; set => m_loginData = value; }
         public LoginData _LastLoginData { get => m_lastLoginData; set => m_lastLoginData = value; }
         public ContentManager _ContentManager { get => m_contentManager; }
-        public bool IsSwitchingInProgress { get => _SwitchingInProgress; set => _SwitchingInProgress = false; }
+        public bool IsSwitchingInProgress { get => _SwitchingInProgress; set => _SwitchingInProgress = value; }
 
         private ScenarioCloudManager()
         {
@@ -159,6 +159,7 @@ namespace TELRAVIO.ScenarioCloud
             var client = new System.Net.WebClient();
             try
             {
+                using (client)
                 using (client.OpenRead(ServiceUrls.LiveServiceUrl))
                 {
                     return true;
@@ -797,6 +798,7 @@ namespace TELRAVIO.ScenarioCloud
                     catch (Exception ex)
                     {
                         Log.Error(ex, TELRAVIO.ScenarioCloud.Resource.ERROR_DefaultError);
+                        continue;
                     }
                     switchedUserDataList.Add(loadedUserData);
                 }
@@ -1361,11 +1363,12 @@ namespace TELRAVIO.ScenarioCloud
                 if (!offlineRemainingDays.HasValue) // online
                 {
                     Task<SyncResult> t = m_contentManager.Sync(progressCallback, m_api, m_loginData.UserID);
-                    m_syncInProgress = false;
                     m_localData.TryLoad(ref m_loginData);
                     m_loginData.SyncTime = DateTime.Now;
                     m_localData.Persist(m_loginData);
                     m_localData.SaveLogin(_LoginData, false, true);
+                    t.Wait();
+                    m_syncInProgress = false;
                     return t.Result;
                 }
                 else // offline

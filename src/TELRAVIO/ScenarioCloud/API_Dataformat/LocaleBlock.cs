@@ -77,7 +77,7 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
             {
                 if (reader.TokenType == JsonToken.Null)
                     return null;
-                JArray jsonObject = JArray.Load(reader);    
+                JToken jsonObject = JToken.Load(reader);    
                 LocaleBlock entry = new LocaleBlock();
                 List<LocalBlockItemList> objectMap = new List<LocalBlockItemList>();
                 entry.map["en"] = objectMap;
@@ -90,7 +90,7 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
                         {
                             objectMap.Add( new LocalBlockItemList() { value = item.ToObject<string>() });
                         }
-                        else
+                        else if (item.Type == JTokenType.Object)
                         {
                             LocalBlockItemList blockItem = new LocalBlockItemList();
                             JObject properties = item as JObject;
@@ -105,6 +105,15 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
                             }
                             objectMap.Add(blockItem);
                         }
+                    }
+                }
+                else if (jsonObject.Type == JTokenType.Object)
+                {
+                    // per-language form: each language's array is read as above
+                    entry.map.Remove("en");
+                    foreach (JProperty language in ((JObject)jsonObject).Properties().Where(p => p.Value.Type == JTokenType.Array))
+                    {
+                        entry.map[language.Name] = language.Value.ToObject<LocaleBlock>(serializer).map["en"];
                     }
                 }
                 return entry;
@@ -152,14 +161,14 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
             {
                 foreach (LocalBlockItem item in items)
                 {
-                    item.ToHTML(sb);
+                    item.ToHTML(scenario, sb);
                 }
             }
             if (content != null)
             {
                 foreach (String item in content)
                 {
-                    sb.Append(item);
+                    sb.Append(System.Net.WebUtility.HtmlEncode(item));
                 }
             }
             if (value != null)
@@ -187,7 +196,7 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
             private ReferencedAttachmentFile _attachment;
             public ReferencedAttachmentFile attachment { get { return _attachment; } set { _attachment = value; } }
 
-            public void ToHTML(StringBuilder sb)
+            public void ToHTML(ScenarioSimplified scenario, StringBuilder sb)
             {
                 if (title != null)
                 {
@@ -202,7 +211,7 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
                 }
                 if (attachment != null && attachment.asset != null)
                 {
-                    string file = attachment.asset._ref;
+                    attachment.ToHTML(scenario, sb);
                 }
                 if (title != null)
                 {
