@@ -65,11 +65,11 @@ namespace App.Persistence
 			// Prod is chosen unless apiTarget contains one of the two markers; the Dev test runs
 			// first, so a target containing both gives Dev, and a null target gives Prod.
 			var config = currentConfigData.Prod;
-			if (apiTarget?.Contains(CloudSettings.LogDirectory) ?? false )
+			if (apiTarget?.Contains(CloudSettings.DevTargetMarker) ?? false )
 			{
 				config = currentConfigData.Dev;
 			}
-			else if (apiTarget?.Contains(CloudSettings.LogFileName) ?? false)
+			else if (apiTarget?.Contains(CloudSettings.TestTargetMarker) ?? false)
 			{
 				config = currentConfigData.Test;
 			}

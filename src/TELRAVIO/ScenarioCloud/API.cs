@@ -25,11 +25,11 @@ namespace TELRAVIO.ScenarioCloud
 		}
 
 		private readonly string basePath = string.Empty;
-		private readonly string fullAccount = CloudSettings.AccessToken;
-		private readonly string collectionsSuffix = CloudSettings.RefreshToken;
-		private readonly string subscriptionSuffix = CloudSettings.UserId;
-		private readonly string scenariosSuffix = CloudSettings.UserName;
-		private readonly string scenarioWhitelistSuffix = CloudSettings.Region;
+		private readonly string fullAccount = CloudSettings.FullAccount;
+		private readonly string collectionsSuffix = CloudSettings.CollectionsSuffix;
+		private readonly string subscriptionSuffix = CloudSettings.SubscriptionSuffix;
+		private readonly string scenariosSuffix = CloudSettings.ScenariosSuffix;
+		private readonly string scenarioWhitelistSuffix = CloudSettings.ScenarioWhitelistSuffix;
 
 		private bool targetIsSimBoxAPI = false;
 
@@ -48,21 +48,21 @@ namespace TELRAVIO.ScenarioCloud
 				basePath = registryAPIUsage;
 				targetIsSimBoxAPI = true;
 			}
-			if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings.Get(CloudSettings.RequestTimeout)))
+			if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings.Get(CloudSettings.BasePathSetting)))
 			{
-				basePath = ConfigurationManager.AppSettings.Get(CloudSettings.RequestTimeout);
+				basePath = ConfigurationManager.AppSettings.Get(CloudSettings.BasePathSetting);
 			}
-			if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings.Get(CloudSettings.ConnectionLabel)))
+			if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings.Get(CloudSettings.FullAccountSetting)))
 			{
-				fullAccount = ConfigurationManager.AppSettings.Get(CloudSettings.ConnectionLabel);
+				fullAccount = ConfigurationManager.AppSettings.Get(CloudSettings.FullAccountSetting);
 			}
-			if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings.Get(CloudSettings.PrimaryEndpoint)))
+			if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings.Get(CloudSettings.CollectionsSuffixSetting)))
 			{
-				collectionsSuffix = ConfigurationManager.AppSettings.Get(CloudSettings.PrimaryEndpoint);
+				collectionsSuffix = ConfigurationManager.AppSettings.Get(CloudSettings.CollectionsSuffixSetting);
 			}
-			if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings.Get(CloudSettings.SecondaryEndpoint)))
+			if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings.Get(CloudSettings.SubscriptionSuffixSetting)))
 			{
-				subscriptionSuffix = ConfigurationManager.AppSettings.Get(CloudSettings.SecondaryEndpoint);
+				subscriptionSuffix = ConfigurationManager.AppSettings.Get(CloudSettings.SubscriptionSuffixSetting);
 			}
 		}
 
@@ -87,7 +87,7 @@ namespace TELRAVIO.ScenarioCloud
 
 		public static string? GetAPITargetFromRegistry()
 		{
-			return Microsoft.Win32.Registry.GetValue(PublicConstants.SS20DEVAPI_REGISTRY_PATH, CloudSettings.ProxyAddress,
+			return Microsoft.Win32.Registry.GetValue(PublicConstants.SS20DEVAPI_REGISTRY_PATH, CloudSettings.ApiTargetValueName,
 				StringTable.GetText0()) as string;
 		}
 
@@ -98,21 +98,21 @@ namespace TELRAVIO.ScenarioCloud
 		{
 			if (!string.IsNullOrEmpty(GetAPITargetFromRegistry()))
 			{
-				var value = Microsoft.Win32.Registry.GetValue(PublicConstants.SS20DEVAPI_REGISTRY_PATH, CloudSettings.ProxyAddress,
+				var value = Microsoft.Win32.Registry.GetValue(PublicConstants.SS20DEVAPI_REGISTRY_PATH, CloudSettings.ApiTargetValueName,
 					StringTable.GetText0()) as string;
 
-				if (value?.Contains(CloudSettings.LogDirectory) == true)
+				if (value?.Contains(CloudSettings.DevTargetMarker) == true)
 				{
-					return CloudSettings.ProxyUser;
+					return CloudSettings.DevBasePath;
 				}
-				if (value?.Contains(CloudSettings.LogFileName) == true)
+				if (value?.Contains(CloudSettings.TestTargetMarker) == true)
 				{
-					return CloudSettings.CertificatePath;
+					return CloudSettings.TestBasePath;
 				}
 			}
 			else
 			{
-				return CloudSettings.CertificateName;
+				return CloudSettings.ProdBasePath;
 			}
 			return null;
 		}
@@ -298,7 +298,7 @@ namespace TELRAVIO.ScenarioCloud
 				HttpResponseMessage _httpResponseMessage;
 				if (!logout)
 				{
-					_httpRequestMessage.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue(CloudSettings.ApiClientId, ScenarioCloudManager.Get()._LoginData.AccessToken);
+					_httpRequestMessage.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue(CloudSettings.AuthorizationScheme, ScenarioCloudManager.Get()._LoginData.AccessToken);
 					_httpResponseMessage = await _httpClient.SendAsync(_httpRequestMessage);
 				}
 				else

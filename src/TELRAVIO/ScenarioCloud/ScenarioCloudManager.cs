@@ -115,7 +115,7 @@ namespace TELRAVIO.ScenarioCloud
 
                 var request = new HttpRequestMessage(HttpMethod.Post, url);
                 request.Content = content;
-                request.Headers.Authorization = new AuthenticationHeaderValue(CloudSettings.ApiClientId, Get()._LoginData.AccessToken);
+                request.Headers.Authorization = new AuthenticationHeaderValue(CloudSettings.AuthorizationScheme, Get()._LoginData.AccessToken);
                 var response = await client.SendAsync(request);
 
                 string result = await response.Content.ReadAsStringAsync();
@@ -208,7 +208,7 @@ namespace TELRAVIO.ScenarioCloud
         {
             string sIDs = SearchForStartOrOpenArgument(args);
 
-            if (0 <= sIDs.IndexOf(CloudSettings.UploadUrl, StringComparison.InvariantCultureIgnoreCase))
+            if (0 <= sIDs.IndexOf(CloudSettings.ContentLinkMarker, StringComparison.InvariantCultureIgnoreCase))
             {
                 string sIDsDecodedString = sIDs;
                 string sDecodedUserNameEmailOrid = string.Empty;
@@ -282,25 +282,25 @@ namespace TELRAVIO.ScenarioCloud
                         }
                     }
 
-                    string escapedParameters = sIDs.Substring(0 + sIDs.IndexOf(CloudSettings.UploadUrl, StringComparison.InvariantCultureIgnoreCase) + CloudSettings.UploadUrl.Length);
+                    string escapedParameters = sIDs.Substring(0 + sIDs.IndexOf(CloudSettings.ContentLinkMarker, StringComparison.InvariantCultureIgnoreCase) + CloudSettings.ContentLinkMarker.Length);
                     // special message cases from the cloud may append further commands; cut them off so they do not conflict with the ids being processed
                     if (escapedParameters.Contains(LEAP.UrlCommandSplitterEnd))
                     {
                         escapedParameters = escapedParameters.Substring(0, escapedParameters.IndexOf(LEAP.UrlCommandSplitterEnd));
                     }
 
-                    if (escapedParameters.StartsWith(CloudSettings.DownloadUrl, StringComparison.InvariantCultureIgnoreCase))
+                    if (escapedParameters.StartsWith(CloudSettings.ScenarioLinkMarker, StringComparison.InvariantCultureIgnoreCase))
                     {
                         // singular scenario given
-                        string[] separators = { CloudSettings.DownloadUrl, LEAP.UrlCommandSplitterEnd };
+                        string[] separators = { CloudSettings.ScenarioLinkMarker, LEAP.UrlCommandSplitterEnd };
                         string sDecodedScenarioId = escapedParameters.Split(separators, StringSplitOptions.None)[1];
                         m_forcedScenarios.Clear();
                         m_forcedScenarios.Add(sDecodedScenarioId);
                     }
-                    else if (escapedParameters.StartsWith(CloudSettings.ManifestUrl, StringComparison.InvariantCultureIgnoreCase))
+                    else if (escapedParameters.StartsWith(CloudSettings.CollectionLinkMarker, StringComparison.InvariantCultureIgnoreCase))
                     {
                         // collection given
-                        string separator = CloudSettings.ManifestUrl;
+                        string separator = CloudSettings.CollectionLinkMarker;
                         string[] separators = { separator, LEAP.UrlCommandSplitterEnd };
                         string[] values2 = escapedParameters.Split(separators, StringSplitOptions.None);
                         string sDecodedCollectionId = values2[1];

@@ -10,8 +10,8 @@ namespace TELRAVIO.ScenarioCloud
 
     /// <summary>
     /// separators of a start link: URLScheme, then StartScenarioSplitter, the user's name, UserSplitter, the user's id,
-    /// UserSplitter, then a scenario (CloudSettings.UploadUrl + CloudSettings.DownloadUrl + id) or a collection
-    /// (CloudSettings.UploadUrl + CloudSettings.ManifestUrl + id), ended by UrlCommandSplitterEnd
+    /// UserSplitter, then a scenario (CloudSettings.ContentLinkMarker + CloudSettings.ScenarioLinkMarker + id) or a collection
+    /// (CloudSettings.ContentLinkMarker + CloudSettings.CollectionLinkMarker + id), ended by UrlCommandSplitterEnd
     /// </summary>
     public static class LEAP
     {
