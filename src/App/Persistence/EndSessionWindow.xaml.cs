@@ -1,5 +1,5 @@
 /*
- * ApplicationDialog opens a window that signs the user out at the identity provider. Once it has
+ * EndSessionWindow is a window that signs the user out at the identity provider. Once it has
  * loaded, it picks the settings, starts WebView2 with its own profile folder and goes to the
  * logout address. After the first page finishes loading, a timer closes the window five seconds
  * later.
@@ -22,12 +22,12 @@ namespace App.Persistence
 	/// <summary>
 	/// Interaction logic for EndSessionWindow.xaml
 	/// </summary>
-	internal partial class ApplicationDialog
+	internal partial class EndSessionWindow
 	{
 		private HttpClient httpClient;
 		private string apiTarget;
 
-		public ApplicationDialog(HttpClient hclient = null, string target = null)
+		public EndSessionWindow(HttpClient hclient = null, string target = null)
 		{
 			// An explicit target wins over the registry value, and an empty string stands in when
 			// neither is available, which selects the Prod settings.

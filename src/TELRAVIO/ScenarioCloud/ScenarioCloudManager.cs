@@ -605,7 +605,7 @@ namespace TELRAVIO.ScenarioCloud
                 {
                     Application.Current?.Dispatcher?.Invoke(() =>
                     {
-                        ApplicationDialog dialog = new ApplicationDialog(null, null);
+                        EndSessionWindow dialog = new EndSessionWindow(null, null);
                         dialog.ShowDialog();
                     });
                     Task.Run(async () =>
