@@ -747,8 +747,7 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
 
             string fileBaseUrl = config.fileBaseUrl;
 
-            int position;
-            position = reference.IndexOf(StringTable.GetText35());
+            int position = reference.IndexOf(StringTable.GetText35());
 
             if (position < 0)
             {
@@ -780,13 +779,13 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
                 {
                     if (block.map != null && block.map.Values != null)
                     {
-                        foreach (List<LocalBlockItemList> list4 in block.map.Values)
+                        foreach (List<LocalBlockItemList> blockItemLists in block.map.Values)
                         {
-                            foreach (LocalBlockItemList list3 in list4)
+                            foreach (LocalBlockItemList blockItemList in blockItemLists)
                             {
-                                if (list3.items != null)
+                                if (blockItemList.items != null)
                                 {
-                                    foreach (LocalBlockItemList.LocalBlockItem item in list3.items)
+                                    foreach (LocalBlockItemList.LocalBlockItem item in blockItemList.items)
                                     {
                                         if (config != null && item.attachment != null && item.attachment.asset != null && !String.IsNullOrEmpty(item.attachment.asset._ref))
                                         {
@@ -794,9 +793,9 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
                                         }
                                     }
                                 }
-                                if (list3.file != null && list3.file.asset != null && !String.IsNullOrEmpty(list3.file.asset._ref))
+                                if (blockItemList.file != null && blockItemList.file.asset != null && !String.IsNullOrEmpty(blockItemList.file.asset._ref))
                                 {
-                                    FindFileURLs(config, ref list, list3.file.asset._ref);
+                                    FindFileURLs(config, ref list, blockItemList.file.asset._ref);
                                 }
                             }
                         }
