@@ -138,7 +138,7 @@ namespace TELRAVIO.ScenarioCloud
 					basePath +
 					collectionsSuffix +
 					(guid != null ? StringTable.GetText274() + guid : StringTable.GetText0()) +
-					(string.IsNullOrEmpty(ConfigurationManager.AppSettings.Get(StringTable.GetText14())) ?
+					(string.IsNullOrEmpty(ConfigurationManager.AppSettings.Get(CloudSettings.CollectionsSuffixSetting)) ?
 					StringTable.GetText275() : StringTable.GetText0());
 
 				return JsonConvert.DeserializeObject<CollectionsSimplified>(RunTask_GetHttpContentWithToken(_apiRequestFinalString));

@@ -43,7 +43,7 @@ namespace TELRAVIO.ScenarioCloud
         /// <summary>
         /// wildcard search to find or count the log files
         /// </summary>
-        private const string LogFilePrefix = "TELRAVIOScenarioCloud_Log-*.txt";
+        private const string LogFilePattern = "TELRAVIOScenarioCloud_Log-*.txt";
        
         /// <summary>
         /// used for log file name
@@ -94,10 +94,7 @@ namespace TELRAVIO.ScenarioCloud
                         };
 
 
-            string folder = null;
-            string logFilePath = null;
-
-            folder = string.Concat(pathParts);
+            string folder = string.Concat(pathParts);
 
             // create log folder if it doesn't exist
             if (!System.IO.Directory.Exists(folder))
@@ -105,7 +102,7 @@ namespace TELRAVIO.ScenarioCloud
 
 
             var files = new List<string>(
-                System.IO.Directory.GetFiles(folder, LogFilePrefix, System.IO.SearchOption.TopDirectoryOnly)
+                System.IO.Directory.GetFiles(folder, LogFilePattern, System.IO.SearchOption.TopDirectoryOnly)
                 );
 
             files.Sort();
@@ -117,12 +114,8 @@ namespace TELRAVIO.ScenarioCloud
                     System.IO.File.Delete(file);
             }
 
-            string path = folder;
-
-            logFilePath = path + System.IO.Path.DirectorySeparatorChar
-                          + string.Format(FileNameFormat, _StartedTime);
-
-            _FilePath = logFilePath;
+            _FilePath = folder + System.IO.Path.DirectorySeparatorChar
+                        + string.Format(FileNameFormat, _StartedTime);
 
             return true;
         }

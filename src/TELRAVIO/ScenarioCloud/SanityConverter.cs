@@ -33,13 +33,13 @@ namespace TELRAVIO.ScenarioCloud
                 {
                     //traverse the first level properties of the node
                     children.Add(n);
-                    var node1 = n as JProperty;
+                    var property = n as JProperty;
                     //generate the HTML from blocks and replace this node
-                    if (node1 !=null && node1.Name == StringTable.GetText200())
+                    if (property !=null && property.Name == StringTable.GetText200())
                     {
-                        foreach (var n1 in tagtypes)
+                        foreach (var tagtype in tagtypes)
                         {
-                            if(node1.Value.ToString() == n1)
+                            if(property.Value.ToString() == tagtype)
                             {
                                 process = true;
                                 break;

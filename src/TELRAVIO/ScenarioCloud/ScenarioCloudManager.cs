@@ -210,12 +210,11 @@ namespace TELRAVIO.ScenarioCloud
 
             if (0 <= sIDs.IndexOf(CloudSettings.ContentLinkMarker, StringComparison.InvariantCultureIgnoreCase))
             {
-                string sIDsDecodedString = sIDs;
                 string sDecodedUserNameEmailOrid = string.Empty;
                 string sDecodedUserID = string.Empty;
                 bool bOtherUserIsLogged = false;
                 string[] splitter = { LEAP.StartScenarioSplitter, LEAP.UserSplitter };
-                string[] values = sIDsDecodedString.Split(splitter, StringSplitOptions.None);
+                string[] values = sIDs.Split(splitter, StringSplitOptions.None);
                 if (null != values && values.Length > 2)
                 {
                     sDecodedUserNameEmailOrid = values[1];
@@ -226,7 +225,7 @@ namespace TELRAVIO.ScenarioCloud
                     if (otherLoggedUsers?.Count == 0)
                     {
                         // inform about the options
-                        MessageBox.Show(string.Format(LocalizedStrings.NoUserLoggedInInfo, sDecodedUserNameEmailOrid.ToString()), LocalizedStrings.NoUserLoggedInTitle, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
+                        MessageBox.Show(string.Format(LocalizedStrings.NoUserLoggedInInfo, sDecodedUserNameEmailOrid), LocalizedStrings.NoUserLoggedInTitle, MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
                         // big reset
                         m_loginData = new LoginData();
                         m_loginData.TokenExpiration = DateTime.Now;
@@ -248,8 +247,7 @@ namespace TELRAVIO.ScenarioCloud
                                 bOtherUserIsLogged = true;
                                 int iLoginResult = Task.Run(async () => // watch for deadlocks: Task.Run pushes to another thread
                                 {
-                                    var i = await SwitchLoginUser(backuppedData);
-                                    return i;
+                                    return await SwitchLoginUser(backuppedData);
                                 }).Result;
 
                                 // we switched to the given user and arrive in pending now
@@ -282,7 +280,7 @@ namespace TELRAVIO.ScenarioCloud
                         }
                     }
 
-                    string escapedParameters = sIDs.Substring(0 + sIDs.IndexOf(CloudSettings.ContentLinkMarker, StringComparison.InvariantCultureIgnoreCase) + CloudSettings.ContentLinkMarker.Length);
+                    string escapedParameters = sIDs.Substring(sIDs.IndexOf(CloudSettings.ContentLinkMarker, StringComparison.InvariantCultureIgnoreCase) + CloudSettings.ContentLinkMarker.Length);
                     // special message cases from the cloud may append further commands; cut them off so they do not conflict with the ids being processed
                     if (escapedParameters.Contains(LEAP.UrlCommandSplitterEnd))
                     {
@@ -300,16 +298,13 @@ namespace TELRAVIO.ScenarioCloud
                     else if (escapedParameters.StartsWith(CloudSettings.CollectionLinkMarker, StringComparison.InvariantCultureIgnoreCase))
                     {
                         // collection given
-                        string separator = CloudSettings.CollectionLinkMarker;
-                        string[] separators = { separator, LEAP.UrlCommandSplitterEnd };
+                        string[] separators = { CloudSettings.CollectionLinkMarker, LEAP.UrlCommandSplitterEnd };
                         string[] values2 = escapedParameters.Split(separators, StringSplitOptions.None);
                         string sDecodedCollectionId = values2[1];
 
                         m_forcedScenarios.Clear();
 
-                        CollectionsSimplified collections = null;
-
-                        collections = GetCollections();
+                        CollectionsSimplified collections = GetCollections();
                         if (collections.Collections == null)
                         {
                             collections = Task.Run<CollectionsSimplified>(() =>
@@ -833,8 +828,7 @@ namespace TELRAVIO.ScenarioCloud
 
                     if (loadedUserData.UserID == _switchUserlogInData.UserID)
                     {
-                        switchuserdataFile = f;
-                        return switchuserdataFile;
+                        return f;
 
                     }
                 }

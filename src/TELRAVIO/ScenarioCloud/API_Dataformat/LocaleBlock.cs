@@ -37,8 +37,8 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
 
         public List<LocalBlockItemList> getLanguageItem(string language)
         {
-            List<LocalBlockItemList> resultire = null;
-            if (!map.TryGetValue(language, out resultire) && !map.TryGetValue("en", out resultire))
+            List<LocalBlockItemList> result = null;
+            if (!map.TryGetValue(language, out result) && !map.TryGetValue("en", out result))
             {
                 if (map.Values.Count > 0)
                 {
@@ -46,7 +46,7 @@ namespace TELRAVIO.ScenarioCloud.API_Dataformat
                 }
                 return null;
             }
-            return resultire;
+            return result;
         }
 
         public string ToHTML(ScenarioSimplified scenario, string locale)
