@@ -80,15 +80,15 @@ namespace App.Persistence
 			// printing recurses too deeply through overridden members.
 			RuntimeHelpers.EnsureSufficientExecutionStack();
 			builder.Append(StringTable.GetText169());
-			builder.Append((object)Authority);
+			builder.Append(Authority);
 			builder.Append(StringTable.GetText170());
-			builder.Append((object)DiscoveryDocumentAddress);
+			builder.Append(DiscoveryDocumentAddress);
 			builder.Append(StringTable.GetText171());
-			builder.Append((object)ClientId);
+			builder.Append(ClientId);
 			builder.Append(StringTable.GetText172());
-			builder.Append((object)Scopes);
+			builder.Append(Scopes);
 			builder.Append(StringTable.GetText173());
-			builder.Append((object)LogoutUrl);
+			builder.Append(LogoutUrl);
 			return true;
 		}
 
