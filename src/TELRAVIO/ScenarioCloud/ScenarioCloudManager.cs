@@ -84,7 +84,7 @@ namespace TELRAVIO.ScenarioCloud
         private ScenarioCloudManager()
         {
             SimboxManager.RegisterLogWriteCallback(msg => Log.Info(msg));
-            Intialize();
+            Initialize();
             ReloadLocalData();
             string skunostar = PublicConstants.PUBLIC_ACCESS_TOKEN;
             skunostar = System.Reflection.Assembly.GetEntryAssembly()?.GetName()?.CodeBase?.ToLowerInvariant();
@@ -136,7 +136,7 @@ namespace TELRAVIO.ScenarioCloud
         /// <summary>
         /// Perform initialization
         /// </summary>
-        private void Intialize()
+        private void Initialize()
         {
             m_localData = new LoginStore();
             m_loginData = new LoginData();
